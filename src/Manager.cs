@@ -159,11 +159,11 @@ namespace ZwSybleResManager
                 newCul = sDefaultCulture;
             }
 
-            // The old set is closed before the new one is fetched; if the fetch throws,
-            // m_curResSet keeps the closed set.
+            // The old set is closed, and dropped from the resource manager's cache, before the new
+            // one is fetched; if the fetch throws, m_curResSet keeps the closed set.
             if (null != m_curResSet)
             {
-                m_curResSet.Close();
+                m_resMgr.ReleaseAllResources();
             }
             if (null != newCul)
             {
