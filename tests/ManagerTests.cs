@@ -35,6 +35,7 @@ public class ManagerTests
         MethodInfo load = Assembly.LoadFile(copy).GetType("ZwSybleResManager.Manager").GetMethod("LoadResource");
         var e = Assert.Throws<TargetInvocationException>(() => load.Invoke(null, new object[] { English }));
         Assert.Equal("Assembly error!", e.InnerException.Message);
+        Directory.Delete(dir, true);
     }
 
     [Fact]
