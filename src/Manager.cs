@@ -210,9 +210,8 @@ namespace ZwSybleResManager
             {
                 return null;
             }
-            // Looks up the resource manager with the current UI culture, not m_usedCul, so icons
-            // can come from a different language than the texts.
-            object obj = m_resMgr.GetObject(icoName);
+            // Looks up the resource manager with m_usedCul, like GetStream.
+            object obj = m_resMgr.GetObject(icoName, m_usedCul);
             if (null == obj)
             {
                 return null;
