@@ -24,8 +24,8 @@ namespace ZwSybleResManager
             try
             {
                 Type t = this.GetType();
-                if ((Type)null != t &&
-                    (Assembly)null != t.Assembly &&
+                if (null != t &&
+                    null != t.Assembly &&
                     !string.IsNullOrEmpty(t.Assembly.Location))
                 {
                     strAssembly = Path.GetDirectoryName(t.Assembly.Location);
@@ -52,7 +52,7 @@ namespace ZwSybleResManager
                 // as the same "Assembly error!" exception.
                 throw new Exception("Assembly error!");
             }
-            if ((Assembly)null == assembly)
+            if (null == assembly)
             {
                 throw new Exception("Assembly error!");
             }
